@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class RoadPanner : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
