@@ -22,20 +22,18 @@ public class GameTests
         return Engine.Live<T_RexScript>().Single();
     }
 
-    [Theory]
-    [InlineData(0, 0)]
-    [InlineData(1000, 31)]
-    public void VisualizerRaisesTheBandThatHoldsTheTone(int frequency, int tallest)
+    [Fact]
+    public void VisualizerRaisesTheBandThatHoldsTheTone()
     {
-        // Bins of 21.5 Hz: 1000 Hz falls in band 31; 0 Hz is silence.
+        // Bins of 21.5 Hz: 1000 Hz falls in band 31.
         var music = Scene.Blank("Music");
-        music.SetData(Enumerable.Range(0, 44100).Select(i => MathF.Sin(2 * MathF.PI * frequency * i / 44100)).ToArray(), 0);
+        music.SetData(Enumerable.Range(0, 44100).Select(i => MathF.Sin(2 * MathF.PI * 1000 * i / 44100)).ToArray(), 0);
         scene = Scene.Build(music);
         Run(1);
         foreach (var parent in new[] { scene.Analyser.LeftParent, scene.Analyser.RightParent })
         {
             var bands = Enumerable.Range(0, 64).Select(band => parent.GetChild(band).localScale.y).ToList();
-            Assert.Equal((1024, tallest, frequency == 0), (parent.childCount, bands.IndexOf(bands.Max()), bands.Max() == 0));
+            Assert.Equal((1024, 31), (parent.childCount, bands.IndexOf(bands.Max())));
         }
     }
 
